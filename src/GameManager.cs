@@ -673,7 +673,7 @@ public class GameManager : MonoBehaviour
     {
         audios.PlayOneShot(hit, 0.1f);
     }
-    public void BuffSound(float v)
+    public void BuffSound(float v = 1)
     {
         audios.PlayOneShot(buff, v);
     }

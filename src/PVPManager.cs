@@ -16,7 +16,7 @@ public class PVPManager : MonoBehaviour
 
     public pvp_result_data pvpResult;
 
-    string serverUrl = "https://play.studio.example/v1/catTower/";
+    public string serverUrl = "https://play.studio.example/v1/catTower/";
     string userId = string.Empty;
     string userName = string.Empty;
     public pvp_user_data myUserData = new pvp_user_data();

@@ -137,7 +137,7 @@ public class Popup_Ascend : MonoBehaviour {
 
     public void AllUP()
     {
-        ThirdPartyManager.instance.BuyProduct("cat_allup");
+        ThirdPartyManager.instance.Purchase("cat_allup");
     }
 
     private void Fx(int type)

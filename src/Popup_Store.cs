@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using SA.Analytics.Google.Manager;
+using static SA.Analytics.Google.Manager;
 using CodeStage.AntiCheat.ObscuredTypes;
 using ScottGarland;
 
@@ -63,7 +63,7 @@ public class Popup_Store : MonoBehaviour
 
     public void Buy_IAP(string productID)
     {
-        ThirdPartyManager.instance.BuyProduct(productID);
+        ThirdPartyManager.instance.Purchase(productID);
     }
 
     /// <summary>

@@ -382,6 +382,16 @@ public class ThirdPartyManager : MonoBehaviour
     
     
     #region UM_IAM
+    /// <summary>
+    /// 인앱 결제 시작
+    /// </summary>
+    public void Purchase(string product)
+    {
+        MNP.ShowPreloader("SYSTEM", "LOADING");
+        UM_InAppPurchaseManager.Client.OnPurchaseFinished += OnPurchaseFlowFinishedAction;
+        UM_InAppPurchaseManager.Client.Purchase(product);
+    }
+
     private void inappResult(string product)
     {
         Debug.Log("보상 지급");
