@@ -88,7 +88,7 @@ public class Boss : MonoBehaviour
     /// </summary>
     void Init()
     {
-        // The pool makes its copies before the first floor has set MonHp; the real spawn comes later.
+        // The pool makes its copies before the first floor sets MonHp; real spawns come later.
         if (GM.MonHp == null)
         {
             return;

@@ -98,7 +98,10 @@ public enum RewardType { buff1, buff2, buff3, boss }
 /// <summary>
 /// Kinds of analytics events ThirdPartyManager sends.
 /// </summary>
-public enum TrackingEventType { Ascend, SeeAds, BuyIAP, BuyBuff, BuyCoin, BuyHelmet, BuyTail, BuyPet }
+public enum TrackingEventType
+{
+    Ascend, SeeAds, BuyIAP, BuyBuff, BuyCoin, BuyHelmet, BuyTail, BuyPet
+}
 
 /// <summary>
 /// The three mastery trees; the value is the tree index GameManager.Mastery_Point takes.
