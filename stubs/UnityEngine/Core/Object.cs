@@ -9,7 +9,7 @@ namespace UnityEngine
 {
     public class Object
     {
-        [NonSerialized] internal bool destroyed;
+        [NonSerialized] internal bool destroyed, destroyPending;
         [NonSerialized] string objName;
         [NonSerialized] readonly int id = ++lastId;
         static int lastId;

@@ -119,7 +119,8 @@ namespace UnityEngine
             foreach (MonoBehaviour mb in list) Wake(mb);
         }
 
-        static bool Live(MonoBehaviour mb) { return !mb.destroyed && mb.enabled && mb.gameObject.activeInHierarchy; }
+        // An object whose Destroy is pending gets no more Start or updates, as in Unity.
+        static bool Live(MonoBehaviour mb) { return !mb.destroyed && !mb.destroyPending && !mb.gameObject.destroyPending && mb.enabled && mb.gameObject.activeInHierarchy; }
 
         static void Broadcast(string method) { Broadcast(method, null, false); }
         static void Broadcast(string method, object arg, bool evenIfDisabled)
@@ -184,7 +185,11 @@ namespace UnityEngine
             if (mb.enabled) Wake(mb); else Sleep(mb);
         }
 
-        internal static void QueueDestroy(Object obj, float t) { destroyQueue.Add(new KeyValuePair<float, Object>(Time.time + t, obj)); }
+        internal static void QueueDestroy(Object obj, float t)
+        {
+            if (t <= 0) obj.destroyPending = true;
+            destroyQueue.Add(new KeyValuePair<float, Object>(Time.time + t, obj));
+        }
 
         internal static void DestroyNow(Object obj)
         {
@@ -215,10 +220,10 @@ namespace UnityEngine
         }
 
         // ---- messages ----
-        static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
+        static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
         internal static MethodInfo Method(Type type, string name, int args)
         {
-            string key = type.FullName + ":" + name + ":" + args;
+            var key = (type, name, args);
             if (methods.TryGetValue(key, out MethodInfo m)) return m;
             for (Type t = type; t != null && m == null; t = t.BaseType)
                 foreach (MethodInfo mi in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
