@@ -177,7 +177,7 @@ public static class Scenes
         UIManager um = Share(canvas.AddComponent<UIManager>());
         um.coinObj = Go("coinObj", ct).transform;
         um.ExpObj = Go("ExpObj", ct).transform;
-        um.tuto = Go("tuto", ct);
+        um.tuto = Go("tuto", ct, "Untagged", 0, false);
         um.tuto.AddComponent<Button>().onClick.AddListener(um.AddTutoNum);
         um.BossButton = Go("BossButton", ct);
         um.BossButton.AddComponent<Button>().onClick.AddListener(um.GenBoss);

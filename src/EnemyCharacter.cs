@@ -139,7 +139,7 @@ public class EnemyCharacter : MonoBehaviour {
 
 		pvpAtk = GM.PVP_Atk(rivaldata.Lv_atk, rivaldata.Cos_Helmet);
 		pvpDef = GM.PVP_Def(rivaldata.Lv_def, rivaldata.Cos_Tail);
-		pvpSkill = GM.PVP_Skill(rivaldata.Lv_atk, rivaldata.Cos_Aura);
+		pvpSkill = GM.PVP_Skill(rivaldata.Lv_skill, rivaldata.Cos_Aura);
 		// Max HP equals the defence value; AddHP caps at pvpDef and setHpBar divides by it.
 		CurrentHP = pvpDef;
 

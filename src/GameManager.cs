@@ -1209,6 +1209,9 @@ public class GameManager : MonoBehaviour
             LastTime = Data.LastTime;
             lastday = Data.lastday;
             day10 = Data.day10;
+            // Stats and EXP follow the loaded levels, also on a cloud or cheat reload.
+            SetExp();
+            statusInit();
 
             Debug.Log("불러오기");
         }

@@ -208,9 +208,7 @@ public class SkillManager : MonoBehaviour {//스킬 슬롯 및 쿨타임 관리
 			}
 			//마스터리에서 변화된 쿨타임 적용
 			if(i.Equals(3)){//힐
-				if(GM.Mastery_Point(2)[6]>0){
-					healcool = 0.5f;
-				}
+				healcool = GM.Mastery_Point(2)[6]>0 ? 0.5f : 0;
 				// The divisor must match the formula used when the cooldown was set, or the fill
 				// bar will not start at 1.
 				Cool[i].fillAmount = CoolTime[i]/(CoolT[i] * ((1f - GM.m_value (2,0)) *(1f-healcool)*(1f-ct)));

@@ -50,12 +50,13 @@ public abstract class GameTest : IDisposable
     }
 
     // A new process starts with the engine empty and the scripts' static fields at their defaults.
-    static void NewProcess()
+    protected static void NewProcess()
     {
         PlayerLoop.Reset();
         typeof(GameManager).GetField("COUNT", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, 0);
         GameManager.Instance = null;
         ThirdPartyManager.instance = null;
+        typeof(LocalizeManager).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
     }
 
     public void Dispose()

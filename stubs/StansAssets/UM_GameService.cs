@@ -58,7 +58,8 @@ public class UM_GameServiceManager : Singleton<UM_GameServiceManager>
 
     // Signed-in player; a test may set it before Connect, otherwise Connect makes one from the device id.
     public UM_PlayerTemplate player;
-    public bool IsConnected { get; private set; }
+    // A test may clear it to play signed out.
+    public bool IsConnected { get; set; }
     [NonSerialized] public readonly List<string> ShownLeaderboards = new List<string>();
     // Best score per player, per leaderboard id.
     [NonSerialized] private readonly Dictionary<string, Dictionary<string, UM_Score>> boards = new Dictionary<string, Dictionary<string, UM_Score>>();
