@@ -25,11 +25,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
             return o.value + 1;
         }
 
-        public static ObscuredInt operator --(ObscuredInt o)
-        {
-            return o.value - 1;
-        }
-
         public bool Equals(ObscuredInt other)
         {
             return value == other.value;
@@ -64,16 +59,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
         public static implicit operator float(ObscuredFloat o)
         {
             return o.value;
-        }
-
-        public static ObscuredFloat operator ++(ObscuredFloat o)
-        {
-            return o.value + 1;
-        }
-
-        public static ObscuredFloat operator --(ObscuredFloat o)
-        {
-            return o.value - 1;
         }
 
         public bool Equals(ObscuredFloat other)

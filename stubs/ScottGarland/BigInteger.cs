@@ -34,11 +34,6 @@ namespace ScottGarland
             return new BigInteger(v);
         }
 
-        public static implicit operator BigInteger(long v)
-        {
-            return new BigInteger(v);
-        }
-
         public static BigInteger operator +(BigInteger a, BigInteger b)
         {
             return new BigInteger(a.value + b.value);
@@ -57,11 +52,6 @@ namespace ScottGarland
         public static BigInteger operator /(BigInteger a, BigInteger b)
         {
             return new BigInteger(a.value / b.value);
-        }
-
-        public static BigInteger operator %(BigInteger a, BigInteger b)
-        {
-            return new BigInteger(a.value % b.value);
         }
 
         public static BigInteger operator -(BigInteger a)

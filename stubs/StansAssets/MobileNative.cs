@@ -15,8 +15,7 @@ public class MNPopup
     public readonly string Title;
     public readonly string Message;
     public readonly List<KeyValuePair<string, Action>> Actions = new List<KeyValuePair<string, Action>>();
-    private readonly List<Action> dismissListeners = new List<Action>();
-    // True from Show until an action is pressed or the pop-up is dismissed.
+    // True from Show until an action is pressed.
     public bool IsOpen { get; private set; }
 
     public MNPopup(string title, string message)
@@ -30,9 +29,9 @@ public class MNPopup
         Actions.Add(new KeyValuePair<string, Action>(title, callback));
     }
 
+    // Nothing dismisses a pop-up here (there is no back key), so the listener never runs.
     public void AddDismissListener(Action callback)
     {
-        dismissListeners.Add(callback);
     }
 
     public void Show()
@@ -58,19 +57,6 @@ public class MNPopup
             }
         }
         return false;
-    }
-
-    // Closes the pop-up without a button, like the back key.
-    public void Dismiss()
-    {
-        if (IsOpen)
-        {
-            IsOpen = false;
-            foreach (var listener in dismissListeners)
-            {
-                listener?.Invoke();
-            }
-        }
     }
 }
 

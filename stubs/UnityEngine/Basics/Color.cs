@@ -24,22 +24,11 @@ namespace UnityEngine
         }
 
         public static Color white => new Color(1f, 1f, 1f, 1f);
-        public static Color black => new Color(0f, 0f, 0f, 1f);
         public static Color red => new Color(1f, 0f, 0f, 1f);
         public static Color green => new Color(0f, 1f, 0f, 1f);
         public static Color blue => new Color(0f, 0f, 1f, 1f);
         public static Color yellow => new Color(1f, 0.92156863f, 0.015686275f, 1f);
-        public static Color gray => new Color(0.5f, 0.5f, 0.5f, 1f);
-        public static Color clear => new Color(0f, 0f, 0f, 0f);
 
-        public static Color Lerp(Color x, Color y, float t)
-        {
-            t = Mathf.Clamp01(t);
-            return new Color(x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t);
-        }
-
-        public static Color operator *(Color x, Color y) => new Color(x.r * y.r, x.g * y.g, x.b * y.b, x.a * y.a);
-        public static Color operator *(Color x, float f) => new Color(x.r * f, x.g * f, x.b * f, x.a * f);
         public static bool operator ==(Color x, Color y) => MathF.Abs(x.r - y.r) + MathF.Abs(x.g - y.g) + MathF.Abs(x.b - y.b) + MathF.Abs(x.a - y.a) < 1e-5f;
         public static bool operator !=(Color x, Color y) => !(x == y);
 

@@ -46,16 +46,6 @@ namespace UnityEngine
             Save();
         }
 
-        public static bool HasKey(string key) => Prefs.ContainsKey(key);
-
-        public static void DeleteKey(string key)
-        {
-            if (Prefs.Remove(key))
-            {
-                Save();
-            }
-        }
-
         public static void DeleteAll()
         {
             Prefs.Clear();

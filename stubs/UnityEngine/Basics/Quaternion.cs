@@ -82,25 +82,6 @@ namespace UnityEngine
                 a.z + (s * b.z - a.z) * t, a.w + (s * b.w - a.w) * t));
         }
 
-        public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
-        {
-            t = Mathf.Clamp01(t);
-            float d = Dot(a, b);
-            if (d < 0f)
-            {
-                b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-                d = -d;
-            }
-            if (d > 0.9995f)
-            {
-                return Lerp(a, b, t);
-            }
-            float th = MathF.Acos(d);
-            float sa = MathF.Sin((1f - t) * th) / MathF.Sin(th);
-            float sb = MathF.Sin(t * th) / MathF.Sin(th);
-            return new Quaternion(a.x * sa + b.x * sb, a.y * sa + b.y * sb, a.z * sa + b.z * sb, a.w * sa + b.w * sb);
-        }
-
         private static Quaternion Normalize(Quaternion q)
         {
             float m = MathF.Sqrt(Dot(q, q));

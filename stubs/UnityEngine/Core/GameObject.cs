@@ -15,7 +15,6 @@ namespace UnityEngine
         public string tag = "Untagged";
         public int layer;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, new Type[0]) { }
         public GameObject(string name, params Type[] components)
         {
@@ -28,7 +27,6 @@ namespace UnityEngine
         }
 
         public Transform transform { get { return transformField; } }
-        public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return activeSelfField; } }
         public bool activeInHierarchy
         {
@@ -136,23 +134,7 @@ namespace UnityEngine
                 if (!go.destroyed && go.name == name && go.activeInHierarchy) return go;
             return null;
         }
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            GameObject[] all = FindGameObjectsWithTag(tag);
-            return all.Length > 0 ? all[0] : null;
-        }
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            List<GameObject> list = new List<GameObject>();
-            foreach (GameObject go in PlayerLoop.objects)
-                if (!go.destroyed && go.tag == tag && go.activeInHierarchy) list.Add(go);
-            return list.ToArray();
-        }
 
-        public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             bool received = false;

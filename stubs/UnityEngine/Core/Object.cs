@@ -55,7 +55,6 @@ namespace UnityEngine
             foreach (Object o in Find(typeof(T))) found.Add((T)o);
             return found.ToArray();
         }
-        public static Object[] FindObjectsOfType(Type type) { return new List<Object>(Find(type)).ToArray(); }
 
         static IEnumerable<Object> Find(Type type)
         {
@@ -68,14 +67,9 @@ namespace UnityEngine
             }
         }
 
-        public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null, false, null); }
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Clone(original, parent, false, null); }
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Clone(original, parent, worldPositionStays, null); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Clone(original, null, true, Tuple.Create(position, rotation)); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Clone(original, parent, true, Tuple.Create(position, rotation)); }
-        public static Object Instantiate(Object original) { return Clone(original, null, false, null); }
+        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Clone(original, parent); }
 
-        static Object Clone(Object original, Transform parent, bool worldStays, Tuple<Vector3, Quaternion> place)
+        static Object Clone(Object original, Transform parent)
         {
             GameObject src = original as GameObject ?? ((Component)original).gameObject;
             var map = new Dictionary<Object, Object>();
@@ -85,9 +79,7 @@ namespace UnityEngine
             Transform t = copy.transform, st = src.transform;
             t.localScale = st.localScale;
             if (parent != null) t.SetParent(parent, false);
-            if (place != null) { t.position = place.Item1; t.rotation = place.Item2; }
-            else if (parent != null && worldStays) { t.position = st.position; t.rotation = st.rotation; }
-            else { t.localPosition = st.localPosition; t.localRotation = st.localRotation; }
+            t.localPosition = st.localPosition; t.localRotation = st.localRotation;
             copy.name = src.name + "(Clone)";
             PlayerLoop.Activate(copy);
             return map[original];

@@ -21,7 +21,7 @@ namespace UnityEngine
         /// <summary>Raised by Reset, after every object is gone: stand-ins clear their static state here.</summary>
         public static event Action OnReset;
 
-        internal class InvokeCall { public MonoBehaviour owner; public string method; public float due, repeat; }
+        internal class InvokeCall { public MonoBehaviour owner; public string method; public float due; }
 
         /// <summary>Runs one frame.</summary>
         public static void Frame()
@@ -48,9 +48,8 @@ namespace UnityEngine
             foreach (InvokeCall call in invokes.ToArray())
             {
                 if (call.due > Time.time || !invokes.Contains(call)) continue;
-                if (call.repeat > 0) call.due += call.repeat; else invokes.Remove(call);
+                invokes.Remove(call);
                 if (call.owner) Call(call.owner, call.method, null);
-                else invokes.Remove(call);
             }
             Resume(Ready);
             DG.Tweening.DOTween.ManualUpdate(Time.deltaTime, Time.unscaledDeltaTime);
@@ -244,14 +243,14 @@ namespace UnityEngine
                 Debug.LogError(e.InnerException.ToString());
                 return true;
             }
-            if (result is IEnumerator routine) StartCoroutine(mb, routine, name);
+            if (result is IEnumerator routine) StartCoroutine(mb, routine);
             return true;
         }
 
         // ---- coroutines ----
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            Coroutine c = new Coroutine { owner = owner, routine = routine, methodName = methodName };
+            Coroutine c = new Coroutine { owner = owner, routine = routine };
             if (!owner.gameObject.activeInHierarchy)
             {
                 Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
@@ -283,8 +282,7 @@ namespace UnityEngine
             object wait = c.routine.Current;
             c.frame = Time.frameCount;
             if (wait is WaitForSeconds s) c.until = Time.time + s.seconds;
-            else if (wait is WaitForSecondsRealtime r) c.until = Time.unscaledTime + r.seconds;
-            else if (wait is IEnumerator nested && !(wait is CustomYieldInstruction)) wait = StartCoroutine(c.owner, nested, null);
+            else if (wait is IEnumerator nested && !(wait is CustomYieldInstruction)) wait = StartCoroutine(c.owner, nested);
             c.wait = wait;
         }
 
@@ -293,7 +291,6 @@ namespace UnityEngine
             object w = c.wait;
             if (w is WaitForFixedUpdate || w is WaitForEndOfFrame) return false;
             if (w is WaitForSeconds) return Time.time >= c.until && c.frame < Time.frameCount;
-            if (w is WaitForSecondsRealtime) return Time.unscaledTime >= c.until && c.frame < Time.frameCount;
             if (w is CustomYieldInstruction y) return !y.keepWaiting;
             if (w is AsyncOperation op) return op.isDone;
             if (w is Coroutine nested) return nested.done;
@@ -306,9 +303,9 @@ namespace UnityEngine
                 if (!c.done && coroutines.Contains(c) && ready(c)) Step(c);
         }
 
-        internal static void AddInvoke(MonoBehaviour owner, string method, float delay, float repeat)
+        internal static void AddInvoke(MonoBehaviour owner, string method, float delay)
         {
-            invokes.Add(new InvokeCall { owner = owner, method = method, due = Time.time + delay, repeat = repeat });
+            invokes.Add(new InvokeCall { owner = owner, method = method, due = Time.time + delay });
         }
     }
 
@@ -324,9 +321,7 @@ namespace UnityEngine
         public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static int frameCount { get; private set; }
-        public static float realtimeSinceStartup { get { return unscaledTime; } }
         public static float deltaTime { get { return fixedStep ? fixedDeltaTime : delta; } }
-        public static float fixedTime { get { return time; } }
 
         internal static void BeginFrame()
         {
@@ -354,12 +349,6 @@ namespace UnityEngine
         internal readonly float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        internal readonly float seconds;
-        public WaitForSecondsRealtime(float time) { seconds = time; }
-        public override bool keepWaiting { get { return false; } }
-    }
     public abstract class CustomYieldInstruction : IEnumerator
     {
         public abstract bool keepWaiting { get; }
@@ -373,17 +362,10 @@ namespace UnityEngine
         public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
         public override bool keepWaiting { get { return !predicate(); } }
     }
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return predicate(); } }
-    }
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
         internal IEnumerator routine;
-        internal string methodName;
         internal object wait;
         internal float until;
         internal int frame;

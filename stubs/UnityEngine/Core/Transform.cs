@@ -58,7 +58,6 @@ namespace UnityEngine
         }
         static float Div(float a, float b) { return b == 0 ? 0 : a / b; }
 
-        public int GetSiblingIndex() { return parentField != null ? parentField.children.IndexOf(this) : 0; }
         public void SetSiblingIndex(int index)
         {
             if (parentField == null) return;
@@ -66,8 +65,6 @@ namespace UnityEngine
             list.Remove(this);
             list.Insert(Math.Max(0, Math.Min(index, list.Count)), this);
         }
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
 
         public Transform Find(string n)
         {
@@ -101,8 +98,6 @@ namespace UnityEngine
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
         public Vector3 lossyScale { get { return parentField == null ? localScaleField : Vector3.Scale(parentField.lossyScale, localScaleField); } }
         public Vector3 right { get { return rotation * Vector3.right; } }
-        public Vector3 up { get { return rotation * Vector3.up; } }
-        public Vector3 forward { get { return rotation * Vector3.forward; } }
 
         public Vector3 TransformPoint(Vector3 p)
         {
@@ -115,15 +110,12 @@ namespace UnityEngine
             p = Quaternion.Inverse(localRotationField) * (p - localPositionField);
             return new Vector3(Div(p.x, localScaleField.x), Div(p.y, localScaleField.y), Div(p.z, localScaleField.z));
         }
-        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
 
         public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
         public void Translate(Vector3 translation, Space relativeTo)
         {
             position += relativeTo == Space.World ? translation : rotation * translation;
         }
-        public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z), Space.Self); }
-        public void Rotate(Vector3 eulers) { localRotationField = localRotationField * Quaternion.Euler(eulers); }
     }
 
     public class RectTransform : Transform

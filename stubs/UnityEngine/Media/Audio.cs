@@ -11,13 +11,10 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public bool playOnAwake = true;
-        [System.NonSerialized] bool playing;
         [System.NonSerialized] List<(AudioClip clip, float volumeScale)> playedList;
 
         /// <summary>Not Unity API: every clip this source started (Play, PlayOneShot, re-enable with playOnAwake), oldest first.</summary>
         public List<(AudioClip clip, float volumeScale)> played { get { return playedList ?? (playedList = new List<(AudioClip, float)>()); } }
-
-        public bool isPlaying { get { return playing && isActiveAndEnabled; } }
 
         // As in Unity, enabling a playOnAwake source starts its clip again.
         public new bool enabled
@@ -34,11 +31,10 @@ namespace UnityEngine
         public void Play()
         {
             if (clip == null || !isActiveAndEnabled) return;
-            playing = true;
             played.Add((clip, 1f));
         }
 
-        public void Stop() { playing = false; }
+        public void Stop() { }
 
         public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
         public void PlayOneShot(AudioClip clip, float volumeScale)

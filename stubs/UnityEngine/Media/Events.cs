@@ -11,7 +11,6 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction call) { calls.Add(call); }
         public void RemoveListener(UnityAction call) { calls.RemoveAll(c => c.Equals(call)); }
-        public void RemoveAllListeners() { calls.Clear(); }
 
         // Like Unity: works on a snapshot and skips listeners whose target Object was destroyed.
         public void Invoke()

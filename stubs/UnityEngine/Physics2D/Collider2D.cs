@@ -41,8 +41,5 @@ namespace UnityEngine
         public Collider2D collider { get; set; }
         public Vector2 point { get; set; }
         public float distance { get; set; }
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
-
-        public static implicit operator bool(RaycastHit2D hit) { return hit.collider != null; }
     }
 }

@@ -10,8 +10,6 @@ namespace UnityEngine
     /// <summary>Material asset; kept by reference only (there is no collision response).</summary>
     public class PhysicsMaterial2D : Object
     {
-        public PhysicsMaterial2D() { }
-        public PhysicsMaterial2D(string name) { this.name = name; }
     }
 
     public class Rigidbody2D : Component
