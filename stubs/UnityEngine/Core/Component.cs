@@ -41,7 +41,7 @@ namespace UnityEngine
         [NonSerialized] internal bool awoken, started, onEnableCalled;
 
         public Coroutine StartCoroutine(IEnumerator routine) { return PlayerLoop.StartCoroutine(this, routine); }
-        public void StopCoroutine(Coroutine routine) { PlayerLoop.StopCoroutines(this, c => c == routine); }
+        public void StopCoroutine(Coroutine routine) { PlayerLoop.StopCoroutines(c => c == routine && c.owner == this); }
 
         public void Invoke(string methodName, float time) { PlayerLoop.AddInvoke(this, methodName, time); }
     }

@@ -76,10 +76,7 @@ namespace UnityEngine
             GameObject copy = CopyTree(src, map);
             foreach (var pair in map)
                 if (pair.Key is Component c && !(c is Transform)) CopyFields(c, (Component)pair.Value, map);
-            Transform t = copy.transform, st = src.transform;
-            t.localScale = st.localScale;
-            if (parent != null) t.SetParent(parent, false);
-            t.localPosition = st.localPosition; t.localRotation = st.localRotation;
+            if (parent != null) copy.transform.SetParent(parent, false);
             copy.name = src.name + "(Clone)";
             PlayerLoop.Activate(copy);
             return map[original];

@@ -47,7 +47,7 @@ namespace UnityEngine
             Broadcast("Update");
             foreach (InvokeCall call in invokes.ToArray())
             {
-                if (call.due > Time.time || !invokes.Contains(call)) continue;
+                if (call.due > Time.time) continue;
                 invokes.Remove(call);
                 if (call.owner) Call(call.owner, call.method, null);
             }
@@ -171,7 +171,7 @@ namespace UnityEngine
                 if (c is Collider2D col && !active) col.generation++;
                 else if (c is MonoBehaviour mb && !mb.destroyed)
                 {
-                    if (!go.activeInHierarchy) { Sleep(mb); coroutines.RemoveAll(co => co.owner == mb); }
+                    if (!go.activeInHierarchy) { Sleep(mb); StopCoroutines(co => co.owner == mb); }
                     else Wake(mb);
                 }
             foreach (Transform child in go.transform)
@@ -211,7 +211,7 @@ namespace UnityEngine
             {
                 Sleep(mb);
                 if (mb.awoken) Call(mb, "OnDestroy", null);
-                coroutines.RemoveAll(co => co.owner == mb);
+                StopCoroutines(co => co.owner == mb);
                 invokes.RemoveAll(i => i.owner == mb);
                 behaviours.Remove(mb);
             }
@@ -262,10 +262,10 @@ namespace UnityEngine
             return c;
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner, Predicate<Coroutine> which)
+        internal static void StopCoroutines(Predicate<Coroutine> which)
         {
             foreach (Coroutine c in coroutines.ToArray())
-                if (c.owner == owner && which(c)) { c.done = true; coroutines.Remove(c); }
+                if (which(c)) { c.done = true; coroutines.Remove(c); }
         }
 
         static void Step(Coroutine c)
@@ -300,7 +300,7 @@ namespace UnityEngine
         static void Resume(Predicate<Coroutine> ready)
         {
             foreach (Coroutine c in coroutines.ToArray())
-                if (!c.done && coroutines.Contains(c) && ready(c)) Step(c);
+                if (!c.done && ready(c)) Step(c);
         }
 
         internal static void AddInvoke(MonoBehaviour owner, string method, float delay)
