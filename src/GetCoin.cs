@@ -27,6 +27,15 @@ public class GetCoin : MonoBehaviour
     /// </summary>
     public void GenCoin(Vector3 pos, int n, BigInteger amount)
     {
+        Fly(pool, target, pos, n);
+        GM.AddCoin(amount);
+    }
+
+    /// <summary>
+    /// Sends n pooled CoinMove objects from pos to target; experience orbs fly the same way.
+    /// </summary>
+    public static void Fly(EZObjectPool pool, Transform target, Vector3 pos, int n)
+    {
         for (int i = 0; i < n; i++)
         {
             GameObject go;
@@ -40,6 +49,5 @@ public class GetCoin : MonoBehaviour
             go.SetActive(true);
             go.GetComponent<CoinMove>().Init(target);
         }
-        GM.AddCoin(amount);
     }
 }

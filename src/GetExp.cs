@@ -28,19 +28,7 @@ public class GetExp : MonoBehaviour
     /// </summary>
     public void GenExp(Vector3 pos, int n, int floor)
     {
-        for (int i = 0; i < n; i++)
-        {
-            GameObject go;
-            pool.TryGetNextObject(pos, Quaternion.identity, out go);
-            if (go == null)
-            {
-                break;
-            }
-            go.transform.SetParent(target);
-            go.transform.position = pos;
-            go.SetActive(true);
-            go.GetComponent<CoinMove>().Init(target);
-        }
+        GetCoin.Fly(pool, target, pos, n);
         GM.AddExp(new BigInteger(floor));
     }
 }
