@@ -33,7 +33,7 @@ public static class Scenes
         { "skills1", 4 }, { "skills2", 4 }, { "skills3", 4 }, { "skillicon", 4 }, { "Cool", 4 }, { "CoolFlash", 4 },
         { "CoolLabel", 4 }, { "GemToCoinLabel", 3 }, { "upfx1", 3 }, { "upfx2", 3 }, { "buffLock", 3 },
         { "buffTime", 3 }, { "buffLock2", 3 }, { "buffTime2", 3 }, { "rewardtype", 4 }, { "donelist", 10 },
-        { "gradients", 4 }, { "tutotarget", 4 }, { "rankers", 10 }, { "BackLight", 1 }
+        { "gradients", 4 }, { "rankers", 10 }, { "BackLight", 1 }
     };
 
     /// <summary>Sets the project's layers and collision matrix and registers both scenes. With a server,
@@ -181,6 +181,22 @@ public static class Scenes
         um.tuto.AddComponent<Button>().onClick.AddListener(um.AddTutoNum);
         um.BossButton = Go("BossButton", ct);
         um.BossButton.AddComponent<Button>().onClick.AddListener(um.GenBoss);
+        // The upgrade menu: weapon, armor and hood cells, and the close button the tutorial points at last.
+        um.upgradeMenu = Rect("upgradeMenu", ct);
+        Transform[] cells = new Transform[3];
+        for (int i = 0; i < cells.Length; i++)
+        {
+            UpgradeCell up = Go("UpgradeCell" + i, um.upgradeMenu).AddComponent<UpgradeCell>();
+            up.UpgradeNum = i;
+            up.gameObject.AddComponent<Button>().onClick.AddListener(up.Upgrade);
+            cells[i] = up.transform;
+        }
+        um.backDown = Go("backDown", ct);
+        Button close = um.backDown.AddComponent<Button>();
+        close.onClick.AddListener(um.CloseUpgrade);
+        close.onClick.AddListener(() => um.AddTutoNum(13));
+        um.tutotarget = new[] { Go("tutotarget0", ct).transform, Go("tutotarget1", ct).transform, cells[0], um.backDown.transform };
+        um.Pointer = Rect("Pointer", ct, false);
         um.StorePanel = Popup<Popup_Store>(ct).gameObject;
         um.Panel_Reward = Popup<Popup_Reward>(ct).gameObject;
         um.rereObj = Popup<Popup_Reconnect>(ct).gameObject;
@@ -311,6 +327,14 @@ public static class Scenes
         if (parent != null) go.transform.SetParent(parent, false);
         else roots.Add(go);
         return go;
+    }
+
+    static RectTransform Rect(string name, Transform parent, bool active = true)
+    {
+        GameObject go = new GameObject(name, typeof(RectTransform));
+        if (!active) go.SetActive(false);
+        go.transform.SetParent(parent, false);
+        return (RectTransform)go.transform;
     }
 
     // A prefab: an inactive root that pools copy.

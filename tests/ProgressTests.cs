@@ -164,6 +164,7 @@ public class ProgressTests : GameTest
         StartGame();
         Func<string, string> t = LocalizeManager.Instance.translate;
         Assert.Equal(t("tuto_1"), UI.tutoTalk.text);
+        Assert.False(UI.Pointer.gameObject.activeSelf);
         TapCat();
         PlayerLoop.Frame();
         Assert.Equal(t("tuto_2"), UI.tutoTalk.text);
@@ -173,7 +174,10 @@ public class ProgressTests : GameTest
         Assert.True(UI.Pointer.gameObject.activeSelf);
         Assert.Equal(UI.tutotarget[1].position, UI.Pointer.position);
 
-        UI.AddTutoNum(9);
+        GM.Coin = 1000;
+        Button weapon = UI.tutotarget[2].GetComponent<Button>();
+        weapon.onClick.Invoke();
+        Assert.Equal(2, (int)GM.Lv_Weapon);
         Assert.Equal(5, (int)GM.Tutoprogress);
         PlayUntil(() => !MC.isLifting, 10, "the hero never landed");
         Scenes.Get<SkillManager>().ActiveSkill(0);
@@ -183,14 +187,14 @@ public class ProgressTests : GameTest
         TapCat();
         PlayerLoop.Frame();
         Assert.Equal(UI.tutotarget[2].position, UI.Pointer.position);
-        UI.AddTutoNum(9);
+        weapon.onClick.Invoke();
         PlayerLoop.Frame();
         Assert.Equal(t("tuto_5"), UI.tutoTalk.text);
         TapCat();
         PlayerLoop.Frame();
         Assert.Equal(UI.tutotarget[3].position, UI.Pointer.position);
         Assert.False(Daily.gameObject.activeSelf);
-        UI.AddTutoNum(13);
+        UI.backDown.GetComponent<Button>().onClick.Invoke();
         PlayerLoop.Frame();
 
         Assert.True(GM.TutoComplete);
@@ -199,6 +203,34 @@ public class ProgressTests : GameTest
         Assert.Equal(1, (int)GM.day10);
         Reopen(TimeSpan.Zero);
         Assert.False(UI.tuto.activeSelf);
+    }
+
+    [Fact]
+    public void TheUpgradeCellsSpendTheShownCostForOneLevelAndTooFewCoinsChangeNothing()
+    {
+        StartGame();
+        GM.Coin = 5000; GM.Lv_Weapon = 10; GM.Lv_Armor = 3; GM.Lv_Hood = 20;
+        Restart();
+        UpgradeCell[] cells = UI.upgradeMenu.GetComponentsInChildren<UpgradeCell>();
+        Assert.Equal("Lv.10", cells[0].LvLabel.text);
+        Assert.Equal("1.00K", cells[0].CostLabel.text);
+
+        cells[0].GetComponent<Button>().onClick.Invoke();
+        Assert.Equal("3999", GM.Coin.ToString());
+        Assert.Equal("Lv.11", cells[0].LvLabel.text);
+        Assert.Equal("338", GM.Damage.ToString());
+        Assert.Equal(GM.UpgradeCost(11).ChangeMoney(), cells[0].CostLabel.text);
+
+        cells[1].GetComponent<Button>().onClick.Invoke();
+        Assert.Equal(4, (int)GM.Lv_Armor);
+        Assert.Equal("3908", GM.Coin.ToString());
+        Assert.Equal("2028", GM.Armor.ToString());
+        Assert.Equal(GM.CurrentMoney(), UI.CoinLabel.text);
+
+        cells[2].GetComponent<Button>().onClick.Invoke();
+        Assert.Equal(20, (int)GM.Lv_Hood);
+        Assert.Equal("3908", GM.Coin.ToString());
+        Assert.Equal("Lv.20", cells[2].LvLabel.text);
     }
 
     [Fact]
