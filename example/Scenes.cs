@@ -1,4 +1,4 @@
-// The host's scenes, built in code: "Intro" (GameManager and EventManager, kept across loads, and the
+// The host's scenes, built in code: "Intro" (GameManager, EventManager and ThirdPartyManager, kept across loads, and the
 // loading gauge) and the game scene (every other component of src/). Art is blank placeholders made by
 // a reflection fill; what the game logic relies on is wired by hand.
 using System;
@@ -41,7 +41,7 @@ public static class Scenes
     public static void Register(Servers.LocalServer server)
     {
         Layers();
-        SceneManager.RegisterScene(Intro, () => Build(BuildIntro));
+        SceneManager.RegisterScene(Intro, () => Build(() => BuildIntro(server)));
         SceneManager.RegisterScene(Game, () => Build(() => BuildGame(server)));
     }
 
@@ -89,7 +89,7 @@ public static class Scenes
     }
 
     // ---- Intro ----
-    static void BuildIntro()
+    static void BuildIntro(Servers.LocalServer server)
     {
         GameObject go = Go("GameManager");
         GameManager gm = go.AddComponent<GameManager>();
@@ -98,6 +98,12 @@ public static class Scenes
         gm.BGMaudios = Go("BGM", go.transform).AddComponent<AudioSource>();
         gm.Grade_helmet = Grades();
         gm.Grade_Tail = Grades();
+        ThirdPartyManager tp = go.AddComponent<ThirdPartyManager>();
+        if (server != null)
+        {
+            tp.DevUrl = server.ReceiptUrl;
+            Debug.isDebugBuild = true;
+        }
         Go("Loading").AddComponent<LoadScene>().SceneName = Game;
     }
 
@@ -254,13 +260,7 @@ public static class Scenes
         Fade fade = Share(Go("Fade", ct).AddComponent<Fade>());
         Go("LoadingImage", fade.transform).AddComponent<RandomImage>();
         PVPManager pm = Share(Go("PVPManager").AddComponent<PVPManager>());
-        ThirdPartyManager tp = Go("ThirdPartyManager").AddComponent<ThirdPartyManager>();
-        if (server != null)
-        {
-            pm.serverUrl = server.DuelUrl;
-            tp.DevUrl = server.ReceiptUrl;
-            Debug.isDebugBuild = true;
-        }
+        if (server != null) pm.serverUrl = server.DuelUrl;
         Follow cam = Go("Main Camera").AddComponent<Follow>();
         cam.Target = hero.transform;
         cam.Speed = 5;

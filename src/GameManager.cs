@@ -1093,7 +1093,7 @@ public class GameManager : MonoBehaviour
             else if (Data.AchieveLv.Length <= 0)
                 Data.AchieveLv = new int[7];
 
-            if (Data.MapType < 1)
+            if (Data.MapType < 0)
                 Data.MapType = 1;
             if (Data.Floor < 1)
                 Data.Floor = 1;

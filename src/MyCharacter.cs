@@ -418,6 +418,7 @@ public class MyCharacter : MonoBehaviour
         PVP_Target.gameObject.SetActive(false);
         isPVP = false;
         PetSet();
+        GM.statusInit();
     }
 
     IEnumerator bornAction()

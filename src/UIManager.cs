@@ -602,6 +602,8 @@ public class UIManager : MonoBehaviour {
         var d = 0.3f;
         upgradeMenu.DOKill();
         upgradeMenu.DOLocalMoveY(0, d);
+        loadingCat.DOKill();
+        loadingCat.DOLocalMoveY(0, d);
         CamMom.DOKill();
         CamMom.DOLocalMoveY(0, d);
         isUpgradeOpen = false;

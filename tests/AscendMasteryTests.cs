@@ -155,6 +155,13 @@ public class AscendMasteryTests : GameTest
         Assert.Equal(2, (int)GM.AscendNum);
         PlayerLoop.Run(5);
         Assert.Empty(MNPopup.Shown);
+
+        // One video after the reload pays one buff: the rewards stay with the kept ThirdPartyManager.
+        UI.StorePanel.SetActive(true);
+        Scenes.Get<Popup_Store>().BuyBuffAtk(true);
+        PlayerLoop.Run(1);
+        Assert.InRange((float)GM.buffTime_Atk, 299f, 300f);
+        Assert.Equal(0f, (float)GM.buffTime_speed);
     }
 
     [Fact]

@@ -59,6 +59,7 @@ public class OnlineTests : GameTest
         Assert.Equal("300", Pvp.userSpec.cLv_atk.text);
         Assert.Equal("SCORE : 1000", Pvp.userSpec.Score.text);
 
+        string armor = GM.Armor.ToString();
         Pvp.StartPVP();
         Assert.True(MC.isPVP);
         PlayUntil(() => Result.gameObject.activeSelf, 20, "the duel never ended");
@@ -74,6 +75,7 @@ public class OnlineTests : GameTest
         Assert.False(MC.isPVP);
         Assert.False(Result.gameObject.activeSelf);
         Assert.False(MC.EC.gameObject.activeSelf);
+        Assert.Equal(armor, GM.Armor.ToString());
     }
 
     [Fact]

@@ -34,7 +34,7 @@ public class ProgressTests : GameTest
     {
         StartGame();
         GM.Coin = new BigInteger("123456789012345678901234");
-        GM.Fish = 777; GM.Gem = 55; GM.Can = 3; GM.Floor = 27; GM.MaxFloor = 30; GM.MapType = 4;
+        GM.Fish = 777; GM.Gem = 55; GM.Can = 3; GM.Floor = 27; GM.MaxFloor = 30; GM.MapType = 0;
         GM.CharacterLv = 12; GM.CharacterExpCurrent = 99; GM.Lv_Weapon = 5; GM.Lv_Armor = 4; GM.Lv_Hood = 3;
         GM.Helmet = 3; GM.Tail = 8; GM.Aura = 2; GM.MyHelmets.Add(3); GM.MyHelmets.Add(5); GM.MyTails.Add(8);
         GM.Pets[2] = true; GM.BuyPets[2] = true; GM.BuyPets[4] = true;
@@ -54,7 +54,7 @@ public class ProgressTests : GameTest
         Assert.Equal("55", UI.GemLabel.text);
         Assert.Equal("27F", UI.CurrentFloor.text);
         Assert.Equal("12", UI.CharacterLvLabel.text);
-        Assert.Equal(new[] { 3, 30, 4, 12, 5, 4, 3, 3, 8, 2, 250, 7, 40, 1, 33, 2, 1 }, new int[] { GM.Can, GM.MaxFloor,
+        Assert.Equal(new[] { 3, 30, 0, 12, 5, 4, 3, 3, 8, 2, 250, 7, 40, 1, 33, 2, 1 }, new int[] { GM.Can, GM.MaxFloor,
             GM.MapType, GM.CharacterLv, GM.Lv_Weapon, GM.Lv_Armor, GM.Lv_Hood, GM.Helmet, GM.Tail, GM.Aura,
             GM.KillMonNum, GM.KillBossNum, GM.SkillUseNum, GM.AscendNum, GM.AscendMaxF, GM.Ascend_Atk_Lv, GM.Ascend_Coin_Lv });
         Assert.Equal("99", GM.CharacterExpCurrent.ToString());

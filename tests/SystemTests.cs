@@ -258,6 +258,7 @@ public class SystemTests : GameTest
         Assert.True(UI.blockPanel.activeSelf);
         Assert.False(UI.isUpgradeOpen);
         Assert.Equal(0f, UI.upgradeMenu.localPosition.y, 1);
+        Assert.Equal(0f, UI.loadingCat.localPosition.y, 1);
         Assert.Equal(1500f, UI.toppanel.anchoredPosition.y, 1);
         Assert.Equal(-500f, UI.bottompanel.anchoredPosition.y, 1);
         MC.isPVP = true;

@@ -104,11 +104,11 @@ namespace Servers
                 {
                     return;
                 }
-                string body = new StreamReader(ctx.Request.InputStream, Encoding.UTF8).ReadToEnd();
                 int status = 200;
                 string answer;
                 try
                 {
+                    string body = new StreamReader(ctx.Request.InputStream, Encoding.UTF8).ReadToEnd();
                     answer = Handle(ctx.Request.HttpMethod, ctx.Request.Url.AbsolutePath, body);
                 }
                 catch (Exception e)
@@ -122,11 +122,18 @@ namespace Servers
                     answer = "not found";
                 }
                 byte[] bytes = Encoding.UTF8.GetBytes(answer);
-                ctx.Response.StatusCode = status;
-                ctx.Response.ContentType = answer.StartsWith("{") ? "application/json; charset=UTF-8" : "text/plain";
-                ctx.Response.ContentLength64 = bytes.Length;
-                ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                ctx.Response.Close();
+                try
+                {
+                    ctx.Response.StatusCode = status;
+                    ctx.Response.ContentType = answer.StartsWith("{") ? "application/json; charset=UTF-8" : "text/plain";
+                    ctx.Response.ContentLength64 = bytes.Length;
+                    ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                    ctx.Response.Close();
+                }
+                catch (Exception)
+                {
+                    // Stop() closed the listener while this answer was being written: it ends quietly.
+                }
             }
         }
 
