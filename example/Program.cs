@@ -21,7 +21,6 @@ public static class Program
         TextWriter console = Console.Out;
         if (!verbose) Console.SetOut(TextWriter.Null);
 
-        Application.persistentDataPath = Path.Combine(Directory.GetCurrentDirectory(), "SaveData");
         var server = new Servers.LocalServer();
         server.Start();
         Scenes.Register(server);

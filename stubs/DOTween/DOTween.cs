@@ -13,7 +13,7 @@ namespace DG.Tweening
 
     public enum Ease { Linear, OutQuad, InBack, OutBack, OutBounce }
     public enum LoopType { Restart, Yoyo, Incremental }
-    public enum RotateMode { Fast, FastBeyond360, WorldAxisAdd, LocalAxisAdd }
+    public enum RotateMode { LocalAxisAdd }
 
     public abstract class Tween
     {
@@ -76,19 +76,6 @@ namespace DG.Tweening
                     return;
                 }
             }
-        }
-
-        // Jumps to the end and fires OnComplete (DOKill(true)).
-        internal void Complete()
-        {
-            if (!started)
-            {
-                started = true;
-                Startup();
-            }
-            Goto(1f, loops > 0 ? loops - 1 : completedLoops);
-            killed = true;
-            onComplete?.Invoke();
         }
 
         internal static float Eval(Ease ease, float t)
@@ -161,18 +148,17 @@ namespace DG.Tweening
         readonly Transform tr;
         readonly float strength, randomness;
         readonly int vibrato;
-        readonly bool snapping, fadeOut;
+        readonly bool fadeOut;
         Vector3 origin;
         Vector3[] points;
 
-        internal ShakeTweener(Transform tr, float duration, float strength, int vibrato, float randomness, bool snapping, bool fadeOut)
+        internal ShakeTweener(Transform tr, float duration, float strength, int vibrato, float randomness, bool fadeOut)
         {
             target = this.tr = tr;
             this.duration = duration;
             this.strength = strength;
             this.vibrato = vibrato;
             this.randomness = randomness;
-            this.snapping = snapping;
             this.fadeOut = fadeOut;
             ease = Ease.Linear;
             DOTween.tweens.Add(this);
@@ -197,8 +183,7 @@ namespace DG.Tweening
         {
             float f = Math.Clamp(eased, 0f, 1f) * (points.Length - 1);
             int i = Math.Min((int)f, points.Length - 2);
-            Vector3 p = origin + Vector3.LerpUnclamped(points[i], points[i + 1], f - i);
-            tr.localPosition = snapping ? new Vector3(MathF.Round(p.x), MathF.Round(p.y), MathF.Round(p.z)) : p;
+            tr.localPosition = origin + Vector3.LerpUnclamped(points[i], points[i + 1], f - i);
         }
 
     }
@@ -232,18 +217,14 @@ namespace DG.Tweening
             tweens.RemoveAll(t => t.killed);
         }
 
-        internal static int Kill(object target, bool complete)
+        internal static int Kill(object target)
         {
             int n = 0;
-            foreach (Tween t in tweens.ToArray())
+            foreach (Tween t in tweens)
             {
                 if (!t.killed && ReferenceEquals(t.target, target))
                 {
                     n++;
-                    if (complete)
-                    {
-                        t.Complete();
-                    }
                     t.killed = true;
                 }
             }

@@ -26,7 +26,7 @@ namespace DG.Tweening
             return c;
         }
 
-        public static int DOKill(this Component target, bool complete = false) => DOTween.Kill(target, complete);
+        public static int DOKill(this Component target, bool complete = false) => DOTween.Kill(target);
 
         public static Tweener DOFade(this Image target, float endValue, float duration)
             => F(target, () => target.color.a, a => target.color = Alpha(target.color, a), endValue, duration);
@@ -70,18 +70,14 @@ namespace DG.Tweening
         public static Tweener DOAnchorPosY(this RectTransform target, float endValue, float duration)
             => F(target, () => target.anchoredPosition.y, y => { Vector2 p = target.anchoredPosition; p.y = y; target.anchoredPosition = p; }, endValue, duration);
 
-        // Axis-add modes add endValue (degrees) to the start angles; the others turn the Euler angles to endValue.
-        public static Tweener DOLocalRotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
+        // LocalAxisAdd adds endValue (degrees) to the start angles.
+        public static Tweener DOLocalRotate(this Transform target, Vector3 endValue, float duration, RotateMode mode)
         {
-            if (mode == RotateMode.Fast || mode == RotateMode.FastBeyond360)
-            {
-                return V(target, () => target.localEulerAngles, v => target.localEulerAngles = v, endValue, duration);
-            }
             Vector3 origin = Vector3.zero;
             return V(target, () => { origin = target.localEulerAngles; return Vector3.zero; }, v => target.localEulerAngles = origin + v, endValue, duration);
         }
 
         public static Tweener DOShakePosition(this Transform target, float duration, float strength = 1f, int vibrato = 10, float randomness = 90f, bool snapping = false, bool fadeOut = true)
-            => new ShakeTweener(target, duration, strength, vibrato, randomness, snapping, fadeOut);
+            => new ShakeTweener(target, duration, strength, vibrato, randomness, fadeOut);
     }
 }

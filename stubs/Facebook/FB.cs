@@ -1,6 +1,5 @@
-// Stand-in for the Facebook SDK (Facebook.Unity.FB): init, app activation and purchase logs are kept.
+// Stand-in for the Facebook SDK (Facebook.Unity.FB): init is kept; app activation and purchase logs do nothing.
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace Facebook.Unity
@@ -8,11 +7,8 @@ namespace Facebook.Unity
     public static class FB
     {
         public static bool IsInitialized { get; private set; }
-        public static int ActivateCount { get; private set; }
-        // (amount, currency) of every logged purchase.
-        public static readonly List<KeyValuePair<float, string>> Purchases = new List<KeyValuePair<float, string>>();
 
-        static FB() { PlayerLoop.OnReset += () => { IsInitialized = false; ActivateCount = 0; Purchases.Clear(); }; }
+        static FB() { PlayerLoop.OnReset += () => { IsInitialized = false; }; }
 
         public static void Init(Action onInitComplete)
         {
@@ -22,12 +18,10 @@ namespace Facebook.Unity
 
         public static void ActivateApp()
         {
-            ActivateCount++;
         }
 
         public static void LogPurchase(float logPurchase, string currency)
         {
-            Purchases.Add(new KeyValuePair<float, string>(logPurchase, currency));
         }
     }
 }

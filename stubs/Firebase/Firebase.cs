@@ -1,6 +1,5 @@
-// Stand-in for Firebase Analytics (Firebase.Analytics.FirebaseAnalytics) and its Syrarel.Firebase.Analytics wrapper: settings and logged events are kept.
+// Stand-in for Firebase Analytics (Firebase.Analytics.FirebaseAnalytics) and its Syrarel.Firebase.Analytics wrapper: settings and events go nowhere.
 using System.Collections.Generic;
-using UnityEngine;
 
 namespace Firebase.Analytics
 {
@@ -14,46 +13,24 @@ namespace Syrarel.Firebase
 {
     public static class Analytics
     {
-        public static bool Initialized { get; private set; }
-        public static bool CollectionEnabled { get; private set; }
-        public static long MinimumSessionDuration { get; private set; }
-        public static long SessionTimeoutDuration { get; private set; }
-        // (event name, parameters) of every logged event.
-        public static readonly List<KeyValuePair<string, Dictionary<string, object>>> Events = new List<KeyValuePair<string, Dictionary<string, object>>>();
-
-        static Analytics()
-        {
-            PlayerLoop.OnReset += () =>
-            {
-                Initialized = CollectionEnabled = false;
-                MinimumSessionDuration = SessionTimeoutDuration = 0;
-                Events.Clear();
-            };
-        }
-
         public static void Init()
         {
-            Initialized = true;
         }
 
         public static void SetAnalyticsCollectionEnabled(bool enabled)
         {
-            CollectionEnabled = enabled;
         }
 
         public static void SetMinimumSessionDuration(long milliseconds)
         {
-            MinimumSessionDuration = milliseconds;
         }
 
         public static void SetSessionTimeoutDuration(long milliseconds)
         {
-            SessionTimeoutDuration = milliseconds;
         }
 
         public static void LogEvent(string name, Dictionary<string, object> parameters)
         {
-            Events.Add(new KeyValuePair<string, Dictionary<string, object>>(name, parameters));
         }
     }
 }

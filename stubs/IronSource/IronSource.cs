@@ -4,14 +4,6 @@ using UnityEngine;
 
 public class IronSourceError
 {
-    public readonly int Code;
-    public readonly string Description;
-
-    public IronSourceError(int code, string description)
-    {
-        Code = code;
-        Description = description;
-    }
 }
 
 public static class IronSourceEvents
@@ -63,26 +55,20 @@ public class IronSource
 
     public static IronSource Agent { get { return agent ?? (agent = new IronSource()); } }
 
-    public string UserId { get; private set; }
-    public string AppKey { get; private set; }
     public bool InterstitialReady { get; private set; }
-    public int InterstitialsLoaded { get; private set; }
     public int InterstitialsShown { get; private set; }
     public int RewardedVideosShown { get; private set; }
 
     public void setUserId(string id)
     {
-        UserId = id;
     }
 
     public void init(string appKey)
     {
-        AppKey = appKey;
     }
 
     public void loadInterstitial()
     {
-        InterstitialsLoaded++;
         InterstitialReady = true;
         IronSourceEvents.InterstitialReady();
     }
@@ -91,7 +77,7 @@ public class IronSource
     {
         if (!InterstitialReady)
         {
-            IronSourceEvents.InterstitialShowFailed(new IronSourceError(509, "No ads to show"));
+            IronSourceEvents.InterstitialShowFailed(new IronSourceError());
             return;
         }
         InterstitialReady = false;

@@ -1,5 +1,4 @@
-// Stand-in for the Percent SDK (CrossPromotion ads and the PercentTracker component): what it is told is kept.
-using System.Collections.Generic;
+// Stand-in for the Percent SDK (CrossPromotion ads and the PercentTracker component): ads shown are counted; tracked events go nowhere.
 using UnityEngine;
 
 namespace Percent
@@ -21,22 +20,16 @@ namespace Percent.Event
 {
     public class PercentTracker : MonoBehaviour
     {
-        // Every tracked event, e.g. "SeeAdsReward" or "InAppPurchase:cat_gem1".
-        [System.NonSerialized] public readonly List<string> Events = new List<string>();
-
         public void triggerSeeAdsInterstitial()
         {
-            Events.Add("SeeAdsInterstitial");
         }
 
         public void triggerSeeAdsReward()
         {
-            Events.Add("SeeAdsReward");
         }
 
         public void triggerInAppPurchase(string productId)
         {
-            Events.Add("InAppPurchase:" + productId);
         }
     }
 }

@@ -1,5 +1,4 @@
-// Stand-in for Stan's Assets' Google Analytics client (SA.Analytics.Google): keeps the settings and every event hit sent.
-using System.Collections.Generic;
+// Stand-in for Stan's Assets' Google Analytics client (SA.Analytics.Google): keeps the settings; event hits go nowhere.
 using UnityEngine;
 
 namespace SA.Analytics.Google
@@ -15,20 +14,10 @@ namespace SA.Analytics.Google
         public string AppVersion;
     }
 
-    public class GA_EventHit
-    {
-        public string Category, Action, Label;
-        public int Value;
-        public bool InteractionHit;
-    }
-
     public class GA_Client
     {
-        public readonly List<GA_EventHit> Hits = new List<GA_EventHit>();
-
         public void SendEventHit(string category, string action, string label = null, int value = -1, bool interactionHit = true)
         {
-            Hits.Add(new GA_EventHit { Category = category, Action = action, Label = label, Value = value, InteractionHit = interactionHit });
         }
     }
 
@@ -36,15 +25,12 @@ namespace SA.Analytics.Google
     {
         private static GA_Client client;
 
-        static Manager() { PlayerLoop.OnReset += () => { client = null; IsTracking = false; }; }
-
-        public static bool IsTracking { get; private set; }
+        static Manager() { PlayerLoop.OnReset += () => { client = null; }; }
 
         public static GA_Client Client { get { return client ?? (client = new GA_Client()); } }
 
         public static void StartTracking()
         {
-            IsTracking = true;
         }
     }
 }

@@ -54,7 +54,6 @@ public class GP_SnapshotConflict
 
     public void Resolve(GP_Snapshot snapshot)
     {
-        GooglePlaySavedGamesManager.Keep(snapshot);
     }
 }
 

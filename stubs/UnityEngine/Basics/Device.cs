@@ -9,7 +9,6 @@ namespace UnityEngine
     {
         public static int width = 1080;
         public static int height = 1920;
-        public static bool fullScreen = true;
         public static int sleepTimeout = SleepTimeout.SystemSetting;
 
         static Screen()
@@ -18,7 +17,6 @@ namespace UnityEngine
             {
                 width = 1080;
                 height = 1920;
-                fullScreen = true;
                 sleepTimeout = SleepTimeout.SystemSetting;
             };
         }
@@ -27,7 +25,6 @@ namespace UnityEngine
         {
             Screen.width = width;
             Screen.height = height;
-            fullScreen = fullscreen;
         }
     }
 

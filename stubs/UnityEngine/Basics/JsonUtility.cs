@@ -14,17 +14,14 @@ namespace UnityEngine
     public static class JsonUtility
     {
         private static readonly JsonSerializerOptions Plain = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
-        private static readonly JsonSerializerOptions Pretty = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping, WriteIndented = true };
 
-        public static string ToJson(object obj) => ToJson(obj, false);
-
-        public static string ToJson(object obj, bool prettyPrint)
+        public static string ToJson(object obj)
         {
             if (obj == null)
             {
                 return "";
             }
-            return WriteObject(obj).ToJsonString(prettyPrint ? Pretty : Plain);
+            return WriteObject(obj).ToJsonString(Plain);
         }
 
         public static T FromJson<T>(string json)

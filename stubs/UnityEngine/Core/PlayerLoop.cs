@@ -54,7 +54,6 @@ namespace UnityEngine
             Resume(Ready);
             DG.Tweening.DOTween.ManualUpdate(Time.deltaTime, Time.unscaledDeltaTime);
             Broadcast("LateUpdate");
-            Resume(c => c.wait is WaitForEndOfFrame);
             foreach (var pair in destroyQueue.ToArray())
                 if (pair.Key <= Time.time)
                 {
@@ -289,7 +288,7 @@ namespace UnityEngine
         static bool Ready(Coroutine c)
         {
             object w = c.wait;
-            if (w is WaitForFixedUpdate || w is WaitForEndOfFrame) return false;
+            if (w is WaitForFixedUpdate) return false;
             if (w is WaitForSeconds) return Time.time >= c.until && c.frame < Time.frameCount;
             if (w is CustomYieldInstruction y) return !y.keepWaiting;
             if (w is AsyncOperation op) return op.isDone;
@@ -342,7 +341,6 @@ namespace UnityEngine
     }
 
     public class YieldInstruction { }
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
     public sealed class WaitForFixedUpdate : YieldInstruction { }
     public sealed class WaitForSeconds : YieldInstruction
     {

@@ -16,7 +16,7 @@ namespace UnityEngine
         [NonSerialized] Quaternion localRotationField = Quaternion.identity;
         [NonSerialized] Vector3 localScaleField = Vector3.one;
 
-        internal virtual void CopyLocal(Transform from)
+        internal void CopyLocal(Transform from)
         {
             localPositionField = from.localPositionField;
             localRotationField = from.localRotationField;
@@ -120,14 +120,6 @@ namespace UnityEngine
 
     public class RectTransform : Transform
     {
-        public Vector2 sizeDelta;
-
-        internal override void CopyLocal(Transform from)
-        {
-            base.CopyLocal(from);
-            if (from is RectTransform r) sizeDelta = r.sizeDelta;
-        }
-
         public Vector2 anchoredPosition
         {
             get { return new Vector2(localPosition.x, localPosition.y); }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's audio (AudioSource, AudioClip, Audio.AudioMixer): nothing sounds; plays are recorded.
+// Stand-in for UnityEngine's audio (AudioSource, AudioClip, Audio.AudioMixer): nothing sounds.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -10,38 +10,13 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public bool playOnAwake = true;
-        [System.NonSerialized] List<(AudioClip clip, float volumeScale)> playedList;
 
-        /// <summary>Not Unity API: every clip this source started (Play, PlayOneShot, re-enable with playOnAwake), oldest first.</summary>
-        public List<(AudioClip clip, float volumeScale)> played { get { return playedList ?? (playedList = new List<(AudioClip, float)>()); } }
-
-        // As in Unity, enabling a playOnAwake source starts its clip again.
-        public new bool enabled
-        {
-            get { return base.enabled; }
-            set
-            {
-                bool was = base.enabled;
-                base.enabled = value;
-                if (value && !was && playOnAwake) Play();
-            }
-        }
-
-        public void Play()
-        {
-            if (clip == null || !isActiveAndEnabled) return;
-            played.Add((clip, 1f));
-        }
+        public void Play() { }
 
         public void Stop() { }
 
         public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
-        public void PlayOneShot(AudioClip clip, float volumeScale)
-        {
-            if (clip == null || !isActiveAndEnabled) return;
-            played.Add((clip, volumeScale));
-        }
+        public void PlayOneShot(AudioClip clip, float volumeScale) { }
     }
 }
 

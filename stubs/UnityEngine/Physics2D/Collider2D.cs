@@ -6,7 +6,6 @@ namespace UnityEngine
     public class Collider2D : Behaviour
     {
         public bool isTrigger;
-        public Vector2 offset;
         /// <summary>Not in Unity's Collider2D: the circle radius in local units (Unity's CircleCollider2D default).</summary>
         public float radius = 0.5f;
         /// <summary>Counts disables, so a disable and re-enable before the next step still ends the old contacts.</summary>
@@ -26,11 +25,11 @@ namespace UnityEngine
 
         public Rigidbody2D attachedRigidbody { get { return gameObject != null ? GetComponentInParent<Rigidbody2D>() : null; } }
 
-        /// <summary>World centre (offset through the transform) and radius scaled by the largest scale axis.</summary>
+        /// <summary>World centre (the transform's position) and radius scaled by the largest scale axis.</summary>
         internal void Shape(out Vector2 centre, out float r)
         {
             Transform t = transform;
-            centre = t.TransformPoint(offset);
+            centre = t.position;
             Vector3 s = t.lossyScale;
             r = radius * Math.Max(Math.Abs(s.x), Math.Abs(s.y));
         }
@@ -39,7 +38,6 @@ namespace UnityEngine
     public struct RaycastHit2D
     {
         public Collider2D collider { get; set; }
-        public Vector2 point { get; set; }
         public float distance { get; set; }
     }
 }

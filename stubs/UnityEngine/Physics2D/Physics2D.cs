@@ -6,8 +6,6 @@ namespace UnityEngine
 {
     public static class Physics2D
     {
-        /// <summary>Top-down project setting: no gravity (Unity's default is (0, -9.81)).</summary>
-        public static Vector2 gravity = Vector2.zero;
         internal static readonly List<Collider2D> colliders = new List<Collider2D>();
         internal static readonly List<Rigidbody2D> bodies = new List<Rigidbody2D>();
         static readonly bool[] ignoredLayers = new bool[32 * 32];
@@ -23,7 +21,7 @@ namespace UnityEngine
 
         static Physics2D() { PlayerLoop.OnReset += Reset; }
 
-        /// <summary>Clears the registries and contacts; the layer matrix and gravity are project settings and stay.</summary>
+        /// <summary>Clears the registries and contacts; the layer matrix is a project setting and stays.</summary>
         static void Reset()
         {
             colliders.Clear();
@@ -173,7 +171,7 @@ namespace UnityEngine
                     t = -b - (float)Math.Sqrt(disc);
                 }
                 if (t <= distance && (best.collider == null || t < best.distance))
-                    best = new RaycastHit2D { collider = c, point = origin + d * t, distance = t };
+                    best = new RaycastHit2D { collider = c, distance = t };
             }
             return best;
         }

@@ -15,24 +15,22 @@ namespace UnityEngine
     public class Rigidbody2D : Component
     {
         public Vector2 velocity;
-        public float mass = 1f;
         public float drag;
-        public float gravityScale = 1f;
         public RigidbodyType2D bodyType = RigidbodyType2D.Dynamic;
         public PhysicsMaterial2D sharedMaterial;
         [NonSerialized] Vector2 force;
 
         public Rigidbody2D() { Physics2D.bodies.Add(this); }
 
-        /// <summary>Force is applied on the next step (v += F/mass*dt); Impulse changes velocity now. Only Dynamic bodies take forces.</summary>
+        /// <summary>Force is applied on the next step (v += F*dt, unit mass); Impulse changes velocity now. Only Dynamic bodies take forces.</summary>
         public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force)
         {
             if (bodyType != RigidbodyType2D.Dynamic) return;
-            if (mode == ForceMode2D.Impulse) velocity += force / mass;
+            if (mode == ForceMode2D.Impulse) velocity += force;
             else this.force += force;
         }
 
-        /// <summary>One fixed step: Dynamic bodies take gravity, forces and drag (Box2D order);
+        /// <summary>One fixed step: Dynamic bodies take forces and drag (Box2D order; no gravity, the project is top-down);
         /// Dynamic and Kinematic bodies then move by their velocity; Static bodies never move.</summary>
         internal void Step(float dt)
         {
@@ -41,7 +39,7 @@ namespace UnityEngine
             if (gameObject == null || !gameObject.activeInHierarchy || bodyType == RigidbodyType2D.Static) return;
             if (bodyType == RigidbodyType2D.Dynamic)
             {
-                velocity += (Physics2D.gravity * gravityScale + f / mass) * dt;
+                velocity += f * dt;
                 velocity *= 1f / (1f + drag * dt);
             }
             if (velocity.x == 0f && velocity.y == 0f) return;
