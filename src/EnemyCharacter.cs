@@ -173,6 +173,7 @@ public class EnemyCharacter : MonoBehaviour {
 		}
 
 		ToNormal();
+		StartCoroutine(DirCo());
     }
 
 	public void SetCostume()
@@ -364,7 +365,7 @@ public class EnemyCharacter : MonoBehaviour {
 		{
 			CurrentHP = pvpDef;
 		}
-		else if (CurrentHP < 0)
+		else if (CurrentHP <= 0)
 		{
 			CurrentHP = 0;
 			Dead();
@@ -474,10 +475,7 @@ public class EnemyCharacter : MonoBehaviour {
 
 			if (i.Equals(3))
 			{
-				if(PM.rivalresult.mastery_skill[6] > 0)
-				{
-					healcool = 0.5f;
-				}
+				healcool = PM.rivalresult.mastery_skill[6] > 0 ? 0.5f : 0;
 			}
 	    }
 	}
@@ -717,7 +715,7 @@ public class EnemyCharacter : MonoBehaviour {
             i--;
             // Each afterimage fades from half alpha to zero over one second, then returns to the
             // pool.
-            clonePool.TryGetNextObject(myT.position, Quaternion.identity, out go);
+            if (!clonePool.TryGetNextObject(myT.position, Quaternion.identity, out go)) { yield return new WaitForFixedUpdate(); continue; }
             go.SetActive(true);
             var sr = go.transform.Find("sprite").GetComponent<SpriteRenderer>();
             sr.DOKill();
@@ -753,9 +751,9 @@ public class EnemyCharacter : MonoBehaviour {
 						{
 							healcool = 0.5f;
 						}
-						// Heal cooldown is cut by m_value(2,0) and halved when the seventh skill
-						// mastery is set: 30 * 0.9 * 0.5 = 13.5 seconds.
-						CoolTime[i] = CoolT[i] * ((1f - GM.m_value(2, 0)) * (1 - healcool));
+						// Heal cooldown is cut by the rival's first skill mastery and halved when the
+						// seventh is set: 30 * 0.9 * 0.5 = 13.5 seconds.
+						CoolTime[i] = CoolT[i] * ((1f - PM.rivalresult.mastery_skill[0] * GM.m_val(2, 0) * 0.2f) * (1 - healcool));
 						CoolB[i] = true;
 						SkillObj[i].SetActive(false);
 						SkillObj[i].SetActive(true);

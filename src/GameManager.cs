@@ -790,11 +790,10 @@ public class GameManager : MonoBehaviour
     public void AddHp(BigInteger value)
     {
         CurrentHP += value;
-        // HP is clamped to the range 0 to Armor. Dead fires only when the total drops below 0, so
-        // landing exactly on 0 does not trigger it.
+        // HP is clamped to the range 0 to Armor. Dead fires when the total reaches 0.
         if (CurrentHP > Armor)
             CurrentHP = Armor;
-        else if (CurrentHP < 0)
+        else if (CurrentHP <= 0)
         {
             CurrentHP = 0;
             EventManager.TriggerEvent(MyEvent.Dead);

@@ -90,6 +90,11 @@ public class Lift : MonoBehaviour
 		EventManager.StopListening(MyEvent.NextFloor, nextF);
 	}
 
+	void OnDestroy()
+	{
+		UM_GameServiceManager.ActionScoresListLoaded -= CallPlayerScore;
+	}
+
 	void Start()
 	{
         RankList.Clear();

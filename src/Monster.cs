@@ -371,6 +371,7 @@ public class Monster : MonoBehaviour
         yield return new WaitForSeconds(2);
         isStun = false;
         StunObj.SetActive(false);
+        ToNormal();
     }
 
     void Dead()
@@ -403,7 +404,7 @@ public class Monster : MonoBehaviour
         getExp.GenExp(myT.position, UnityEngine.Random.Range(2, 5), GM.Floor);
         GameObject go;
         DeadFx.TryGetNextObject(myT.position, Quaternion.identity, out go);
-        go.SetActive(true);
+        if (go != null) go.SetActive(true);
         // Deactivating comes last, after drops and effects are spawned at this position.
         gameObject.SetActive(false);
     }

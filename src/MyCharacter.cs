@@ -1451,7 +1451,7 @@ public class MyCharacter : MonoBehaviour
         {
             n--;
             GameObject obj;
-            clonePool.TryGetNextObject(myT.position, Quaternion.identity, out obj);
+            if (!clonePool.TryGetNextObject(myT.position, Quaternion.identity, out obj)) { yield return new WaitForFixedUpdate(); continue; }
             obj.SetActive(true);
             var dashCloneSprite = obj.transform.Find("sprite").GetComponent<SpriteRenderer>();
             dashCloneSprite.DOKill();

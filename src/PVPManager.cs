@@ -120,7 +120,7 @@ public class PVPManager : MonoBehaviour
         www.downloadHandler = new DownloadHandlerBuffer();
         yield return www.Send();
 
-        if (www.isError)
+        if (www.isError || www.responseCode >= 400)
         {
             Debug.Log(www.error);
             EventManager.TriggerEvent(MyEvent.PVP_busy);
@@ -183,7 +183,7 @@ public class PVPManager : MonoBehaviour
         www.downloadHandler = new DownloadHandlerBuffer();
         yield return www.Send();
 
-        if (www.isError)
+        if (www.isError || www.responseCode >= 400)
         {
             Debug.Log(www.error);
             EventManager.TriggerEvent(MyEvent.PVP_busy);
@@ -251,7 +251,7 @@ public class PVPManager : MonoBehaviour
         // failure.
         pvpResult = new pvp_result_data();
 
-        if (www.isError)
+        if (www.isError || www.responseCode >= 400)
         {
             Debug.Log(www.error);
             EventManager.TriggerEvent(MyEvent.PVP_busy);
@@ -383,7 +383,7 @@ public class PVPManager : MonoBehaviour
         www.downloadHandler = new DownloadHandlerBuffer();
         yield return www.Send();
 
-        if (www.isError)
+        if (www.isError || www.responseCode >= 400)
         {
             Debug.Log(www.error);
             // Fires the rival-specific failure before the general busy event so rival screens can
@@ -465,7 +465,7 @@ public class PVPManager : MonoBehaviour
         rankers = new pvp_leaderboard_data();
         yield return www.Send();
 
-        if (www.isError)
+        if (www.isError || www.responseCode >= 400)
         {
             Debug.Log(www.error);
             EventManager.TriggerEvent(MyEvent.PVP_busy);

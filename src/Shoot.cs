@@ -69,7 +69,7 @@ public class Shoot : MonoBehaviour {
 		audios.enabled =true;
 		
 		GameObject temp;
-		pool.TryGetNextObject(shootpos.position,Quaternion.identity, out temp);
+		if(!pool.TryGetNextObject(shootpos.position,Quaternion.identity, out temp)) return;
 		temp.SetActive(true);
 
 		if(MS.isLeft){

@@ -77,6 +77,25 @@ public class BattleTests : GameTest
         GM.Mastery_Point(1)[0] = 0;
         GM.Mastery_Point(1)[1] = 50;
         PlayUntil(() => MC.reflectFx.activeSelf, 10, "no reflect");
+
+        // With every bullet out and a pool that cannot grow, a turret skips its shot and keeps firing.
+        EZObjectPools.EZObjectPool bullets = GameObject.Find("BulletGenerator").GetComponent<EZObjectPools.EZObjectPool>();
+        bullets.AutoResize = false;
+        bullets.ObjectList.ForEach(b => b.SetActive(true));
+        Shoot[] turrets = GR.MonsterPool.ObjectList.Select(m => m.GetComponent<Monster>().Arrow.GetComponent<Shoot>()).ToArray();
+        Shoot[] ready = null;
+        System.IO.TextWriter stderr = Console.Error;
+        var errors = new System.IO.StringWriter();
+        Console.SetError(errors);
+        // A turret that showed its idle bullet last frame and hides it now has just tried to fire.
+        PlayUntil(() =>
+        {
+            bool fired = ready != null && ready.Any(s => s.gameObject.activeInHierarchy && !s.bullet.activeSelf);
+            ready = turrets.Where(s => s.gameObject.activeInHierarchy && s.bullet.activeSelf).ToArray();
+            return fired;
+        }, 10, "no turret fired");
+        Console.SetError(stderr);
+        Assert.DoesNotContain("Shoot.Gen", errors.ToString());
     }
 
     [Fact]

@@ -190,6 +190,11 @@ public class OnlineTests : GameTest
         OpenPvp();
         PlayerLoop.Run(1);
         Assert.False(Reward.gameObject.activeSelf);
+
+        // The server refuses a second confirm: busy, and no gems.
+        PM.ConfirmReward();
+        PlayUntil(() => Pvp.busyobj.activeSelf, 5, "a refused confirm did not show busy");
+        Assert.Equal(300, (int)GM.Gem);
     }
 
     [Fact]

@@ -183,6 +183,10 @@ namespace Servers
                         {
                             return "{}";
                         }
+                        if (me.Gem == 0)
+                        {
+                            throw new InvalidOperationException("no reward to confirm");
+                        }
                         me.Gem = 0;
                         return UserJson(me);
                     case "GET leaderboard":

@@ -53,6 +53,7 @@ namespace UnityEngine.Networking
         /// <summary>True when the request failed to reach the server (HTTP error codes are not errors, as in Unity).</summary>
         public bool isError { get; private set; }
         public string error { get; private set; }
+        public long responseCode { get; private set; }
 
         public void SetRequestHeader(string name, string value) { headers.Add(new KeyValuePair<string, string>(name, value)); }
 
@@ -67,7 +68,8 @@ namespace UnityEngine.Networking
                     error = t.Exception.GetBaseException().Message;
                     return;
                 }
-                if (downloadHandler != null) downloadHandler.data = t.Result;
+                responseCode = t.Result.status;
+                if (downloadHandler != null) downloadHandler.data = t.Result.body;
             });
             return new UnityWebRequestAsyncOperation(task);
         }
@@ -84,7 +86,7 @@ namespace UnityEngine.Networking
             return task.IsCompleted;
         }
 
-        internal static async Task<byte[]> Send(string method, string url, List<KeyValuePair<string, string>> headers,
+        internal static async Task<(long status, byte[] body)> Send(string method, string url, List<KeyValuePair<string, string>> headers,
             byte[] body, string contentType, CancellationToken cancel)
         {
             var request = new HttpRequestMessage(new HttpMethod(method), url);
@@ -97,7 +99,7 @@ namespace UnityEngine.Networking
                 if (!request.Headers.TryAddWithoutValidation(h.Key, h.Value)) request.Content?.Headers.TryAddWithoutValidation(h.Key, h.Value);
             using (HttpResponseMessage response = await client.SendAsync(request, cancel).ConfigureAwait(false))
             {
-                return await response.Content.ReadAsByteArrayAsync(cancel).ConfigureAwait(false);
+                return ((long)response.StatusCode, await response.Content.ReadAsByteArrayAsync(cancel).ConfigureAwait(false));
             }
         }
     }
@@ -122,7 +124,7 @@ namespace UnityEngine
     public class WWW : CustomYieldInstruction, IDisposable
     {
         readonly CancellationTokenSource cancel = new CancellationTokenSource();
-        readonly Task<byte[]> task;
+        readonly Task<(long status, byte[] body)> task;
 
         public WWW(string url, WWWForm form)
         {
@@ -132,7 +134,7 @@ namespace UnityEngine
 
         public bool isDone { get { return Networking.Http.Settled(task); } }
         public override bool keepWaiting { get { return !isDone; } }
-        public string text { get { return task.IsCompletedSuccessfully ? Encoding.UTF8.GetString(task.Result) : ""; } }
+        public string text { get { return task.IsCompletedSuccessfully ? Encoding.UTF8.GetString(task.Result.body) : ""; } }
 
         public void Dispose() { cancel.Cancel(); }
     }
