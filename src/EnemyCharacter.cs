@@ -312,7 +312,7 @@ public class EnemyCharacter : MonoBehaviour {
 			// Damage is scaled by a random 0.8..1.2 before crit and mad bonuses.
 			dmg = BigInteger.Multiply(dmg, ran);
 
-			bool isCri = Random.value < (float)GM.Status_Cri ? true : false;
+			bool isCri = Random.value < (float)GM.Status_Cri;
 
 			if (MC.isMad)
 			{

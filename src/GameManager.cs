@@ -500,9 +500,7 @@ public class GameManager : MonoBehaviour
     {
         float value = 0;
 
-        float mVal = 0;
-
-        mVal = m_val(type, n);
+        float mVal = m_val(type, n);
         switch (type)
         {
             case 0:
@@ -588,8 +586,7 @@ public class GameManager : MonoBehaviour
             if (CharacterExpCurrent >= CharacterExpToNext)
             {
                 CharacterLv++;
-                BigInteger temp = CharacterExpCurrent - CharacterExpToNext;
-                CharacterExpCurrent = temp;
+                CharacterExpCurrent -= CharacterExpToNext;
                 SetExp();
                 Save();
                 EventManager.TriggerEvent(MyEvent.LvUp);
@@ -699,13 +696,11 @@ public class GameManager : MonoBehaviour
 
     public string CurrentMoney()
     {
-        string Value = BigInteger.ChangeMoney(Coin);
-        return Value;
+        return BigInteger.ChangeMoney(Coin);
     }
     public string CurrentFish()
     {
-        string Value = BigInteger.ChangeMoney(Fish);
-        return Value;
+        return BigInteger.ChangeMoney(Fish);
     }
 
     /// <summary>
@@ -1177,7 +1172,7 @@ public class GameManager : MonoBehaviour
             MapType = Data.MapType;
             Floor = Data.Floor;
             CharacterLv = Data.CharacterLv;
-            Battle = (BattleStatus)(int)Data.Battle;
+            Battle = (BattleStatus)Data.Battle;
             BossSkill = (BossSkill)Data.BossSkill;
             Lv_Weapon = Data.Lv_Weapon;
             Lv_Armor = Data.Lv_Armor;
@@ -1202,9 +1197,9 @@ public class GameManager : MonoBehaviour
             Ascend_Armor_Lv = Data.Ascend_Armor_Lv;
             Ascend_Coin_Lv = Data.Ascend_Coin_Lv;
 
-            Fish = new BigInteger((string)Data.Fish);
-            Coin = new BigInteger((string)Data.Coin);
-            CharacterExpCurrent = new BigInteger((string)Data.CharacterExpCurrent);
+            Fish = new BigInteger(Data.Fish);
+            Coin = new BigInteger(Data.Coin);
+            CharacterExpCurrent = new BigInteger(Data.CharacterExpCurrent);
             LastTime = Data.LastTime;
             lastday = Data.lastday;
             day10 = Data.day10;

@@ -323,8 +323,7 @@ public class PVPManager : MonoBehaviour
             }
         }
 
-        string data = JsonUtility.ToJson(pvpResult);
-        return data;
+        return JsonUtility.ToJson(pvpResult);
     }
 
     /// <summary>

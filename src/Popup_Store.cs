@@ -238,15 +238,13 @@ public class Popup_Store : MonoBehaviour
     {
         BigInteger newCoin = GM.UpgradeCost((int)GM.Lv_Armor);
 
-        if (newCoin < (BigInteger)GM.UpgradeCost((int)GM.Lv_Hood))
+        if (newCoin < GM.UpgradeCost((int)GM.Lv_Hood))
             newCoin = GM.UpgradeCost((int)GM.Lv_Hood);
 
-        if (newCoin < (BigInteger)GM.UpgradeCost((int)GM.Lv_Weapon))
+        if (newCoin < GM.UpgradeCost((int)GM.Lv_Weapon))
             newCoin = GM.UpgradeCost((int)GM.Lv_Weapon);
 
-        BigInteger get = newCoin * n;
-
-        return get;
+        return newCoin * n;
     }
 
     UnityEngine.Events.UnityAction updateRes;

@@ -152,8 +152,7 @@ public class ThirdPartyManager : MonoBehaviour
 
     public void AskReview()
     {
-        var url = string.Empty;
-        url = "https://play.google.com/store/apps/details?id=com.example.cattower";
+        var url = "https://play.google.com/store/apps/details?id=com.example.cattower";
 
         var title = "Cat Tower";
         var message = "Are you Enjoy?";
