@@ -273,14 +273,14 @@ public class GameManager : MonoBehaviour
         // negative count.
         int Point = (int)CharacterLv;
 
-        int[] SingleArray = new int[3];
+        int[] spent = new int[3];
 
         for (int i = 0; i < 3; i++)
         {
-            SingleArray[i] = 0;
+            spent[i] = 0;
             for (int j = 0; j < 8; j++)
-                SingleArray[i] += Mastery_Point(i)[j];
-            Point -= SingleArray[i];
+                spent[i] += Mastery_Point(i)[j];
+            Point -= spent[i];
         }
 
 

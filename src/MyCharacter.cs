@@ -882,19 +882,17 @@ public class MyCharacter : MonoBehaviour
     Transform GetClosestEnemy(List<GameObject> enemies)
     {
         Transform bestTarget = null;
-        float closestDistanceSqr = Mathf.Infinity;
+        float closestDistance = Mathf.Infinity;
         Vector3 currentPosition = transform.position;
         for (int i = 0; i < enemies.Count; i++)
         {
-            // Despite the name this is plain distance, not squared; comparison still picks the
-            // nearest.
-            float dSqrToTarget = Vector3.Distance(enemies[i].transform.position, currentPosition);
+            float distanceToTarget = Vector3.Distance(enemies[i].transform.position, currentPosition);
             // Inactive enemies left in the list are skipped; returns null if none is active.
-            if (dSqrToTarget < closestDistanceSqr && enemies[i].activeInHierarchy)
+            if (distanceToTarget < closestDistance && enemies[i].activeInHierarchy)
             {
 
                 bestTarget = enemies[i].transform;
-                closestDistanceSqr = dSqrToTarget;
+                closestDistance = distanceToTarget;
             }
         }
         return bestTarget;

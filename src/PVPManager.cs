@@ -261,8 +261,8 @@ public class PVPManager : MonoBehaviour
             Debug.Log("send result complete!");
             yield return www.downloadHandler;
 
-            string data0 = www.downloadHandler.text;
-            if (data0.Equals("{}"))
+            string responseText = www.downloadHandler.text;
+            if (responseText.Equals("{}"))
             {
                 EventManager.TriggerEvent(MyEvent.PVP_Prepare);
             }
@@ -289,41 +289,41 @@ public class PVPManager : MonoBehaviour
     string userDataOut()
     {
         Debug.Log("유저데이터 보내기");
-        pvp_user_data pvpResult = new pvp_user_data();
-        pvpResult.name = userName;
+        pvp_user_data userData = new pvp_user_data();
+        userData.name = userName;
 
-        pvpResult.mastery_atk = new int[8];
-        pvpResult.mastery_def = new int[8];
-        pvpResult.mastery_skill = new int[8];
+        userData.mastery_atk = new int[8];
+        userData.mastery_def = new int[8];
+        userData.mastery_skill = new int[8];
         // Exactly 8 slots per mastery tree are copied; Mastery_Point must return at least 8
         // entries for each type.
         for (int i = 0; i < 8; i++)
         {
-            pvpResult.mastery_atk[i] = GM.Mastery_Point(SkillType.Damage)[i];
-            pvpResult.mastery_def[i] = GM.Mastery_Point(SkillType.Defense)[i];
-            pvpResult.mastery_skill[i] = GM.Mastery_Point(SkillType.Skill)[i];
+            userData.mastery_atk[i] = GM.Mastery_Point(SkillType.Damage)[i];
+            userData.mastery_def[i] = GM.Mastery_Point(SkillType.Defense)[i];
+            userData.mastery_skill[i] = GM.Mastery_Point(SkillType.Skill)[i];
         }
 
-        pvpResult.Lv_atk = GM.Ascend_Atk_Lv;
-        pvpResult.Lv_def = GM.Ascend_Armor_Lv;
-        pvpResult.Lv_skill = GM.Ascend_Skill_Lv;
+        userData.Lv_atk = GM.Ascend_Atk_Lv;
+        userData.Lv_def = GM.Ascend_Armor_Lv;
+        userData.Lv_skill = GM.Ascend_Skill_Lv;
 
-        pvpResult.Cos_Helmet = GM.Helmet;
-        pvpResult.Cos_Tail = GM.Tail;
-        pvpResult.Cos_Aura = GM.Aura;
+        userData.Cos_Helmet = GM.Helmet;
+        userData.Cos_Tail = GM.Tail;
+        userData.Cos_Aura = GM.Aura;
 
-        pvpResult.pet = new List<int>();
+        userData.pet = new List<int>();
         // Sends the indices of equipped pets, not owned ones; e.g. equipped slots 0 and 3 give [0,
         // 3].
         for (int i = 0; i < GM.Pets.Length; i++)
         {
             if (GM.Pets[i])
             {
-                pvpResult.pet.Add(i);
+                userData.pet.Add(i);
             }
         }
 
-        return JsonUtility.ToJson(pvpResult);
+        return JsonUtility.ToJson(userData);
     }
 
     /// <summary>

@@ -192,8 +192,8 @@ public class Popup_Setting : MonoBehaviour
 
         {
             // The snapshot carries the same DataJson string that GM.Save stores in ObscuredPrefs.
-            string byteArray = ObscuredPrefs.GetString("DataJson", string.Empty);
-            Singleton<GooglePlaySavedGamesManager>.Instance.CreateNewSnapshot(id, description, Screenshot, byteArray, 0);
+            string saveJson = ObscuredPrefs.GetString("DataJson", string.Empty);
+            Singleton<GooglePlaySavedGamesManager>.Instance.CreateNewSnapshot(id, description, Screenshot, saveJson, 0);
         }
 
 

@@ -82,8 +82,8 @@ public class ThirdPartyManager : MonoBehaviour
         var id = SystemInfo.deviceUniqueIdentifier; //개인 식별 기기 id를 받아옴
         IronSource.Agent.setUserId(id); //광고 ID로 설정
 
-        var id2 = "YOUR_IRONSOURCE_APP_KEY";
-        IronSource.Agent.init(id2);
+        var appKey = "YOUR_IRONSOURCE_APP_KEY";
+        IronSource.Agent.init(appKey);
         
         IronSourceEvents.onRewardedVideoAdClosedEvent += RewardedVideoAdClosedEvent;
         IronSourceEvents.onRewardedVideoAdOpenedEvent += RewardedVideoAdOpenedEvent;
